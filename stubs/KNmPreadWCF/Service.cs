@@ -9,7 +9,8 @@ using KNmPreadBD.ServiceReference;
 
 namespace KNmPreadWCF
 {
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession)]
+    // Mono sends a FaultException's text to the client only with IncludeExceptionDetailInFaults.
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
     public class Service : IKNmPreadWCF
     {
         private static readonly Dictionary<string, List<string>> Store = new Dictionary<string, List<string>>();
