@@ -106,13 +106,13 @@ namespace KNmPreadWCF
 
         public int GenerarRMT(object[] pDataIN)
         {
-            Append("GenerarRMT", pDataIN.Select(Convert.ToString).ToArray());
+            Append("GenerarRMT", pDataIN);
             return 0;
         }
 
         public void AsignaEmpresa(object[] pDataIN)
         {
-            Append("AsignaEmpresa", pDataIN.Select(Convert.ToString).ToArray());
+            Append("AsignaEmpresa", pDataIN);
         }
 
         public int EjecutarSQL(object[] pDataIN, out object[] pDataOUT, out string pStError)
@@ -130,7 +130,7 @@ namespace KNmPreadWCF
                 throw new FaultException("La sesion no ha iniciado: llame primero ProgramLogin");
         }
 
-        private void Append(string provider, params string[] records)
+        private void Append(string provider, params object[] records)
         {
             lock (Store)
             {
@@ -138,7 +138,7 @@ namespace KNmPreadWCF
                 List<string> stored;
                 if (!Store.TryGetValue(provider, out stored))
                     Store[provider] = stored = new List<string>();
-                stored.AddRange(records);
+                stored.AddRange(records.Select(Convert.ToString));
             }
         }
 
