@@ -9,45 +9,33 @@ using Xunit;
 
 namespace KNmPreadBD.Tests
 {
-    // Starts the stand-in application server on a free loopback port, and stops it afterwards.
-    public sealed class ServerFixture : IDisposable
-    {
-        public readonly string Port;
-        private readonly Process server;
-
-        public ServerFixture()
-        {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            Port = ((IPEndPoint)probe.LocalEndpoint).Port.ToString();
-            probe.Stop();
-            string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "KNmPreadWCF.exe");
-            server = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" 127.0.0.1 " + Port) { UseShellExecute = false, RedirectStandardOutput = true });
-            server.StandardOutput.ReadLine(); // its address, printed once it listens
-        }
-
-        public void Dispose()
-        {
-            server.Kill();
-        }
-    }
-
-    // Each test uses KNmPread as the COM client does, against the stand-in server; the server's
-    // store is shared, so each test keeps to its own provider names.
-    public class KNmPreadTests : IClassFixture<ServerFixture>, IDisposable
+    // Each test uses KNmPread as the COM client does, against a stand-in server of its own on a
+    // free loopback port. A server per test, because Mono's net.tcp listener can drop a new
+    // connection that arrives while it closes an earlier session, and the client then waits for
+    // ever.
+    public class KNmPreadTests : IDisposable
     {
         private const string NotLoggedIn = "La sesion no ha iniciado: llame primero ProgramLogin";
+        private readonly Process server;
         private readonly KNmPread client = new KNmPread();
         private object ownerData;
 
-        public KNmPreadTests(ServerFixture server)
+        public KNmPreadTests()
         {
-            client.Set_Appserver("127.0.0.1", server.Port);
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            string port = ((IPEndPoint)probe.LocalEndpoint).Port.ToString();
+            probe.Stop();
+            string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "KNmPreadWCF.exe");
+            server = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" 127.0.0.1 " + port) { UseShellExecute = false, RedirectStandardOutput = true });
+            server.StandardOutput.ReadLine(); // its address, printed once it listens
+            client.Set_Appserver("127.0.0.1", port);
         }
 
         public void Dispose()
         {
             client.Dispose();
+            server.Kill();
         }
 
         private void Login()
