@@ -57,8 +57,8 @@ namespace KNmPreadBD
             // requires a session, so a new channel starts with no server-side login state. This
             // only works after Set_Appserver and ProgramLogin have both run once.
             this.Set_Appserver(g_valueA, g_valueB);
-            // A nonzero login result becomes a COM error carrying the server's error text. A login
-            // timeout returns 0, so it does not throw here.
+            // A nonzero login result becomes a COM error carrying the server's error text, or the
+            // timeout text when the login timed out.
             if (this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror) != 0)
             {
                 throw new COMException(g_Txterror);
@@ -354,11 +354,11 @@ namespace KNmPreadBD
             }
             catch (TimeoutException tme)
             {
-                // A timeout does not throw. It returns 0, sets p_data_out to 0 and puts the
-                // timeout text in p_txtError.
+                // A timeout does not throw. It returns the failure code 1, sets p_data_out to 0
+                // and puts the timeout text in p_txtError.
                 p_data_out = 0;
                 p_txtError = tme.Message;
-                return 0;
+                return 1;
             }
             catch (Exception e)
             {

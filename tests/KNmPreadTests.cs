@@ -35,7 +35,8 @@ namespace KNmPreadBD.Tests
         public void Dispose()
         {
             client.Dispose();
-            server.Kill();
+            if (!server.HasExited)
+                server.Kill();
         }
 
         private void Login()
@@ -69,6 +70,10 @@ namespace KNmPreadBD.Tests
             Assert.Equal("Falta la clave", error);
             Assert.Equal(0, client.ProgramLogin(new object[] { "ana", "clave" }, out dataOut, out error));
             Assert.Equal(new object[] { "ana" }, (object[])dataOut);
+            server.Kill();
+            server.WaitForExit();
+            Assert.Equal(1, client.ProgramLogin(new object[] { "ana", "clave" }, out dataOut, out error));
+            Assert.Contains("timed out", error);
         }
 
         [Fact]
