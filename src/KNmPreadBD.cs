@@ -73,7 +73,9 @@ namespace KNmPreadBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // A new channel replaces the current one; the previous channel is not closed here.
+            // A new channel replaces the current one; the previous channel is aborted first.
+            if (com != null)
+                ((System.ServiceModel.IClientChannel)com).Abort();
             KactusDiscovery.ServiceWrapper<IKNmPreadWCF> client = new KactusDiscovery.ServiceWrapper<IKNmPreadWCF>(valueA, valueB);
             com = client.Channel;
         }
