@@ -330,12 +330,11 @@ namespace KNmPreadBD
                 // Stored before the call so that InicializaServer can repeat exactly this login
                 // after a dropped connection.
                 g_data_in = p_data_in;
-                int retVal = 0;
                 // p_data_in must be an object[]. Any other value ends in the general catch as a
                 // COM error.
                 object[] pDataAUX = (object[])p_data_in;
                 object[] pDataOUT;
-                retVal = com.ProgramLogin(pDataAUX, out pDataOUT, out p_txtError);
+                int retVal = com.ProgramLogin(pDataAUX, out pDataOUT, out p_txtError);
                 p_data_out = pDataOUT;
                 return retVal;
             }
@@ -520,8 +519,7 @@ namespace KNmPreadBD
             try
             {
                 object[] pDataAUXIN = (object[])pDataIN;
-                int retVal = com.GenerarRMT(pDataAUXIN);
-                return retVal;
+                return com.GenerarRMT(pDataAUXIN);
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -576,8 +574,7 @@ namespace KNmPreadBD
                 // value. Only exceptions become COM errors.
                 object[] pDataAUXIN = (object[])pDataIN;
                 object[] pDataAUXOUT;
-                int retVal;
-                retVal = com.EjecutarSQL(pDataAUXIN, out pDataAUXOUT, out pStError);
+                int retVal = com.EjecutarSQL(pDataAUXIN, out pDataAUXOUT, out pStError);
                 pDataOUT = pDataAUXOUT;
                 return retVal;
             }
