@@ -143,7 +143,7 @@ namespace KNmPreadBD
 
             // The service contract takes Params as object[], while COM passes a variant.
             object[] ArParams;
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
                 ArParams = (object[])Params;
             else
             {
